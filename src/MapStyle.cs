@@ -107,6 +107,7 @@ namespace Tormeria.Maps
 
     public class MapLayer { 
         public string ID { get; set; }
+        public string TransformTag { get; set; }
         public List<MapEntityGroup> Entities { get; set; }
 
         /// <summary>

@@ -8,6 +8,7 @@ namespace Tormeria.Maps
         /// <summary>
         /// Type stays 0 until Next fills in one of these values.
         /// </summary>
+        public const byte None = 0;
         public const byte SingleMarker = 1;
         public const byte MarkerList = 2;
         public const byte SingleRiver = 3;

@@ -186,7 +186,7 @@ namespace Tormeria.Maps.Pages
                 {
                     bool Found = false;
                     MarkerMachineResult res = MkrMachine.Next(MkrMachine.GetRandom());
-                    if (res != null && res.Type != MarkerMachineResultType.None)
+                    if (res != null && res.Type != MarkerMachineResult.None)
                     {
                         int x, y, ses, r;
                         (x, y, ses, r) = (
@@ -225,7 +225,7 @@ namespace Tormeria.Maps.Pages
                             // A MustMarkMany result adds every linked marker to CDM so all of them
                             // can be clicked. The main marker is appended to the linked list, so
                             // the list used as the click sensor set always includes it.
-                            if (res.Type == MarkerMachineResultType.MustMarkMany)
+                            if (res.Type == MarkerMachineResult.MarkerList)
                             {
 
                                 foreach (var mkr in res.Markers)
@@ -266,7 +266,7 @@ namespace Tormeria.Maps.Pages
                 {
                     bool Found = false;
                     MarkerMachineResult res = RvrMachine.Next(RvrMachine.GetRandom());
-                    if (res != null && res.Type != MarkerMachineResultType.None)
+                    if (res != null && res.Type != MarkerMachineResult.None)
                     {
                         if (!AllRivers.Contains(res.River.ID))
                         {

@@ -94,7 +94,7 @@ namespace Tormeria.Maps.Pages
             builder.OpenElement(3, "div");
             builder.AddAttribute(4, "class", "container");
             builder.AddMarkupContent(5, Line(8));
-            builder.OpenComponent<AdView>(6);
+            builder.OpenComponent<Controls.AdView>(6);
             builder.AddAttribute(7, "Click", true);
             builder.CloseComponent();
             builder.AddMarkupContent(8, Line(8));
@@ -150,7 +150,7 @@ namespace Tormeria.Maps.Pages
             builder.AddMarkupContent(197, Pad(8) + "<div style=\"margin-top:10px;width:100%\"></div>" + Line(4));
             builder.CloseElement();
             builder.AddMarkupContent(198, Line(4));
-            builder.OpenComponent<Footer>(199);
+            builder.OpenComponent<Controls.Footer>(199);
             builder.CloseComponent();
             builder.AddMarkupContent(200, "\r\n");
             builder.CloseElement();

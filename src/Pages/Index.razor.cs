@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Tormeria.Maps;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
-using WeltaLor.Soft.Blazor.Search.Data;
 using System.Collections.Generic;
 using System.Linq;
 using Tormeria.Maps.Data;

@@ -45,7 +45,7 @@ namespace Tormeria.Maps.Pages
             builder.AddAttribute(1, "class", "clearfix");
             builder.OpenElement(2, "div");
             builder.AddAttribute(3, "class", "container");
-            builder.OpenComponent<AdView>(4);
+            builder.OpenComponent<Controls.AdView>(4);
             builder.CloseComponent();
 
             // Step 1 is never set here, so any value other than -1, 0 or 2 renders only the ad and
@@ -138,7 +138,7 @@ namespace Tormeria.Maps.Pages
             }
 
             builder.CloseElement();
-            builder.OpenComponent<Footer>(77);
+            builder.OpenComponent<Controls.Footer>(77);
             builder.CloseComponent();
             builder.CloseElement();
         }

@@ -4,7 +4,6 @@ using Microsoft.JSInterop;
 using System;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
-using Kore;
 
 namespace Tormeria.Maps.Pages
 {
@@ -19,7 +18,7 @@ namespace Tormeria.Maps.Pages
         /// <summary>
         /// Multiplier on VS.Width and VS.Height. Each zoom button moves it by 0.3.
         /// </summary>
-        public double ZoomLevel = 1.0;
+        public double ZoomLevel { get => VS.ZoomLevel; set => VS.ZoomLevel = value; }
         /// <summary>
         /// Displayed pixel size of the SVG, recomputed by UpdateZoom. The defaults match the
         /// fallback ViewerSettings.
@@ -50,6 +49,7 @@ namespace Tormeria.Maps.Pages
         public bool IsInit { get; set; } = false;
         public Map map { get; set; }
         [Inject] private IJSRuntime JsRuntime { get; set; }
+        [Inject] private Kore kore { get; set; }
 
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
@@ -92,7 +92,7 @@ namespace Tormeria.Maps.Pages
                     __builder.AddAttribute(23, "transform", map.Land.TransformTag);
                     __builder.AddAttribute(24, "stroke", "black");
                     __builder.AddMarkupContent(25, "\r\n\r\n");
-                    foreach (Entity land in map.Land.Entities)
+                    foreach (Entity land in map.Land.DefaultEntities())
                     {
                         __builder.AddContent(26, "                        ");
                         __builder.OpenElement(27, "path");
@@ -113,7 +113,7 @@ namespace Tormeria.Maps.Pages
                     __builder.AddAttribute(36, "stroke", "#00000000");
                     __builder.AddAttribute(37, "fill", "#11116699");
                     __builder.AddMarkupContent(38, "\r\n\r\n");
-                    foreach (Entity river in map.Rivers.Entities)
+                    foreach (Entity river in map.Rivers.DefaultEntities())
                     {
                         __builder.AddContent(39, "                        ");
                         __builder.OpenElement(40, "path");
@@ -121,6 +121,14 @@ namespace Tormeria.Maps.Pages
                         __builder.AddAttribute(42, "d", river.Data);
                         __builder.CloseElement();
                         __builder.AddMarkupContent(43, "\r\n");
+                    }
+                    if (VS.HintRiver != null)
+                    {
+                        __builder.OpenElement(148, "path");
+                        __builder.AddAttribute(149, "stroke", "red");
+                        __builder.AddAttribute(150, "stroke-width", "20");
+                        __builder.AddAttribute(151, "d", VS.HintRiver.Data);
+                        __builder.CloseElement();
                     }
                     __builder.AddContent(44, "                ");
                     __builder.CloseElement();
@@ -142,7 +150,7 @@ namespace Tormeria.Maps.Pages
                             __builder.AddAttribute(50, "stroke", VS.RiverSClr);
                             __builder.AddAttribute(51, "fill", "#00000000");
                             __builder.AddMarkupContent(52, "\r\n\r\n");
-                            foreach (Entity river in map.Rivers.Entities)
+                            foreach (Entity river in map.Rivers.DefaultEntities())
                             {
                                 // The ID is copied at render time and the handler reports that
                                 // value. map.Rivers.ID is read when the click happens.
@@ -162,7 +170,7 @@ namespace Tormeria.Maps.Pages
                             __builder.CloseElement();
                             __builder.AddMarkupContent(60, "\r\n");
                         }
-                        if (VS.ShowRiverDefs)
+                        if (VS.ShowRiverDefs || VS.ShowAllDefs)
                         {
                             foreach (DefinedMap defMap in VS.DefinedMaps.Values)
                             {
@@ -188,7 +196,7 @@ namespace Tormeria.Maps.Pages
                             }
                         }
                     }
-                    if (VS.ShowMarkerDefs)
+                    if (VS.ShowMarkerDefs || VS.ShowAllDefs)
                     {
                         foreach (DefinedMap defMap in VS.DefinedMaps.Values)
                         {
@@ -270,9 +278,29 @@ namespace Tormeria.Maps.Pages
                         }
                     }
                 }
+                // Sensors of the markers a page hands in (Challenge's current task), also above FSPnl.
+                if (VS.ExternelMarkerSensor != null)
+                {
+                    foreach (Marker marker in VS.ExternelMarkerSensor)
+                    {
+                        string MID = marker.ID;
+                        __builder.OpenElement(140, "circle");
+                        __builder.AddAttribute(141, "cx", marker.X);
+                        __builder.AddAttribute(142, "cy", marker.Y);
+                        __builder.AddAttribute(143, "r", marker.R);
+                        __builder.AddAttribute(144, "fill", VS.MarkerSClr);
+                        __builder.AddAttribute<MouseEventArgs>(145, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+                        {
+                            if (Clicked != null) { Clicked(MapID, MID, ClickType.Marker); }
+                        }));
+                        __builder.CloseElement();
+                    }
+                }
                 __builder.AddContent(112, "        ");
                 __builder.CloseElement();
                 __builder.AddMarkupContent(113, "\r\n        ");
+                if (VS.ShowZoomButtons)
+                {
                 __builder.OpenElement(114, "div");
                 __builder.AddAttribute(115, "class", "pull-right top-right");
                 __builder.AddAttribute(116, "style", "margin-right:10px;position:fixed;top:25px;right:15px");
@@ -294,6 +322,7 @@ namespace Tormeria.Maps.Pages
                 __builder.CloseElement();
                 __builder.AddMarkupContent(129, "\r\n        ");
                 __builder.CloseElement();
+                }
                 __builder.AddMarkupContent(130, "\r\n");
             }
             else if (this.msg == "Loading Map...")

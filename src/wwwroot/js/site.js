@@ -1,0 +1,46 @@
+// Functions the app calls through IJSRuntime.
+
+// Scrolls the element to its next card every ms milliseconds, back to the first after the last.
+function animatethis(selector, ms) {
+    setInterval(function () {
+        var el = document.querySelector(selector);
+        if (!el || !el.firstElementChild) return;
+        var step = el.firstElementChild.offsetWidth;
+        var next = el.scrollLeft + step;
+        el.scrollLeft = next + el.clientWidth > el.scrollWidth + 1 ? 0 : next;
+    }, ms);
+}
+
+function GoForward() { history.forward(); }
+function GoBack() { history.back(); }
+
+function ShowCollapse(sel) { $(sel).collapse('show'); }
+function HideCollapse(sel) { $(sel).collapse('hide'); }
+function ShowModal(sel) { $(sel).modal('show'); }
+
+// The last click on a registered element, in displayed pixels from its top-left corner.
+var lastClickPos = null;
+
+function RegisterOnClickPos(id) {
+    var el = document.getElementById(id);
+    if (!el) return;
+    el.addEventListener('click', function (e) {
+        var r = el.getBoundingClientRect();
+        lastClickPos = (e.clientX - r.left) + ',' + (e.clientY - r.top);
+    });
+}
+
+// "x,y" of the last remembered click, forgotten once read; "N" when there is none.
+function GetPosition() {
+    var p = lastClickPos;
+    lastClickPos = null;
+    return p === null ? 'N' : p;
+}
+
+function PlayTrack(id) {
+    var a = document.getElementById(id);
+    if (!a) return;
+    a.currentTime = 0;
+    var p = a.play();
+    if (p) p.catch(function () { });
+}
