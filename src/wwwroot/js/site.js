@@ -18,17 +18,19 @@ function ShowCollapse(sel) { $(sel).collapse('show'); }
 function HideCollapse(sel) { $(sel).collapse('hide'); }
 function ShowModal(sel) { $(sel).modal('show'); }
 
-// The last click on a registered element, in displayed pixels from its top-left corner.
+// The last click on a registered element, in displayed pixels from its top-left corner. Clicks are
+// caught on the document, so an element drawn after its registration still counts.
 var lastClickPos = null;
+var clickPosIds = {};
 
-function RegisterOnClickPos(id) {
-    var el = document.getElementById(id);
-    if (!el) return;
-    el.addEventListener('click', function (e) {
-        var r = el.getBoundingClientRect();
-        lastClickPos = (e.clientX - r.left) + ',' + (e.clientY - r.top);
-    });
-}
+function RegisterOnClickPos(id) { clickPosIds[id] = true; }
+
+document.addEventListener('click', function (e) {
+    var el = e.target;
+    if (!el || !clickPosIds[el.id]) return;
+    var r = el.getBoundingClientRect();
+    lastClickPos = (e.clientX - r.left) + ',' + (e.clientY - r.top);
+}, true);
 
 // "x,y" of the last remembered click, forgotten once read; "N" when there is none.
 function GetPosition() {
