@@ -47,5 +47,12 @@ public abstract class AppTest : BunitContext
         DefaultWaitTimeout = TimeSpan.FromSeconds(15);
     }
 
+    /// <summary>Clicks the element once it is there, inside the renderer so no render comes between.</summary>
+    protected static void Tap(IRenderedComponent<Microsoft.AspNetCore.Components.IComponent> cut, string selector)
+    {
+        cut.WaitForAssertion(() => cut.Find(selector));
+        cut.InvokeAsync(() => cut.Find(selector).Click()).Wait();
+    }
+
     protected string Uri => Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().Uri;
 }

@@ -260,6 +260,7 @@ namespace Tormeria.Maps.Pages
                             {
                                 step = -1;
                                 msg = "Defined Maps must be in the same Base Map. " + dm.MapID + " of " + dm.Name + " is not " + MapID;
+                                StateHasChanged();
                                 return;
                             }
                         }

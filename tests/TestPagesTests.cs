@@ -1,0 +1,146 @@
+using Bunit;
+using Tormeria.Maps.Pages;
+using Tormeria.Maps.Pages.Controls;
+using Tormeria.Maps.Stubs;
+
+namespace Tormeria.Maps.Tests;
+
+/// <summary>Learn, Practice, Challenge, the river label editor and the result panel.</summary>
+public class TestPagesTests : AppTest
+{
+    string RiverData(string id) => kore.CachedLayers["sl-rivers-ly"].DefaultEntities().Single(e => e.ID == id).Data;
+
+    [Fact]
+    public void Learn_lays_every_place_once_over_its_pages()
+    {
+        var cut = Render<Learn>(ps => ps.Add(p => p.DMPara, "sl1-sl2"));
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.Instance.step));
+        var placed = cut.Instance.DMPages.SelectMany(pg => pg.Values.SelectMany(d => d.Markers.Keys)).ToList();
+        var all = new[] { "sl1", "sl2" }.SelectMany(id => kore.CachedDMs[id].Markers.Keys);
+        Assert.Equal(all.OrderBy(k => k), placed.OrderBy(k => k));
+        Assert.Contains("Colombo", cut.Find("svg").TextContent);
+
+        cut.Find("td[style='text-align:right']").Click();
+        Assert.Equal(1, cut.Instance.CurDMPage);
+        cut.Find("td[style='text-align:right']").Click();
+        Assert.Equal(0, cut.Instance.CurDMPage);
+    }
+
+    [Fact]
+    public void Learn_refuses_definitions_of_different_base_maps()
+    {
+        var cut = Render<Learn>(ps => ps.Add(p => p.DMPara, "sl1-world1"));
+        cut.WaitForAssertion(() => Assert.Contains("must be in the same Base Map", cut.Find(".alert-danger").TextContent));
+        var none = Render<Learn>(ps => ps.Add(p => p.DMPara, "nothing"));
+        none.WaitForAssertion(() => Assert.Contains("cannot load DefinedMaps", none.Find(".alert-danger").TextContent));
+    }
+
+    [Fact]
+    public void Practice_scores_taps_and_ends_with_the_summary()
+    {
+        var cut = Render<Practice>(ps => ps.Add(p => p.DMPara, "sl1").Add(p => p.seed, "7"));
+        cut.WaitForAssertion(() => Assert.Equal(3, cut.Instance.step));
+        int expected = 0, markerQuestions = 0;
+        bool river = false;
+        for (int q = 0; q < cut.Instance.MaxPlaces; q++)
+        {
+            cut.WaitForAssertion(() => Assert.Equal(3, cut.Instance.step), TimeSpan.FromSeconds(5));
+            if (cut.Instance.SelectMode == 1)
+            {
+                if (markerQuestions++ == 1)
+                {
+                    Tap(cut, "#BackPnl");
+                    Assert.Equal(5, cut.Instance.ResultScore);
+                    expected += 5;
+                }
+                else expected += 10;
+                Tap(cut, "circle");
+            }
+            else
+            {
+                river = true;
+                var id = cut.Instance.SelectRiver.ID;
+                Tap(cut, $"path[stroke-width='300'][d='{RiverData(id)}']");
+                expected += 10;
+            }
+            Assert.Equal(expected, cut.Instance.TotalScore);
+        }
+        Assert.True(river);
+        cut.WaitForAssertion(() => Assert.Contains(expected + " / 50", cut.Markup), TimeSpan.FromSeconds(5));
+        Assert.EndsWith("practice/sl1/7", cut.FindComponent<ShareDialog>().Instance.Url);
+    }
+
+    [Fact]
+    public void Practice_takes_hints_then_asks_the_shell_for_an_ad()
+    {
+        var cut = Render<Practice>(ps => ps.Add(p => p.DMPara, "world1").Add(p => p.seed, "3"));
+        cut.WaitForAssertion(() => Assert.Equal(3, cut.Instance.step));
+        for (int i = 0; i < 3; i++) cut.Find("input[value='Use Hint']").Click();
+        Assert.Equal(0, cut.Instance.HintCount);
+        Assert.Equal(5, cut.Instance.ResultScore);
+        Assert.Equal("#ff000066", cut.Find("circle").GetAttribute("fill"));
+        cut.Find("button.btn-success[data-dismiss='modal']").Click();
+        cut.WaitForAssertion(() => Assert.Equal(5, cut.Instance.HintCount));
+        for (int i = 0; i < 4; i++) cut.Find("#BackPnl").Click();
+        Assert.Equal(4, cut.Instance.step);
+        Assert.Equal("Too many tries", cut.Instance.msg);
+    }
+
+    [Fact]
+    public void Challenge_counts_a_sensor_tap_and_places_a_free_tap_wrong()
+    {
+        JSInterop.Setup<string>("GetPosition").SetResult("10,10");
+        var cut = Render<Challenge>(ps => ps.Add(p => p.DMPara, "sl1").Add(p => p.seed, "5").Add(p => p.mkrcount, "2").Add(p => p.rivercount, "1"));
+        cut.WaitForAssertion(() => Assert.Contains("0 / 3", cut.Markup));
+        var rows = cut.FindAll("tbody tr");
+        Assert.Equal(3, rows.Count);
+
+        rows[0].Click();
+        Tap(cut, "circle[r='50']");
+        Assert.Contains("1 / 3", cut.Markup);
+
+        cut.FindAll("tbody tr")[1].Click();
+        Tap(cut, "#FSPnl");
+        Assert.Contains("2 / 3", cut.Markup);
+
+        cut.FindAll("tbody tr")[2].Click();
+        var riverId = cut.FindAll("tbody tr")[2].TextContent.Contains("Kelani") ? "rv-kelani" : "rv-mahaweli";
+        Tap(cut, $"path[stroke-width='300'][d='{RiverData(riverId)}']");
+        Tap(cut, "input.btn-box");
+
+        cut.WaitForAssertion(() => Assert.Contains("2 / 3", cut.Find("h1.floating-ani, .floating-ani h1").TextContent));
+        var link = cut.FindComponent<ShareDialog>().Instance.Url;
+        Assert.EndsWith("challenge/sl1/5/2/1", link);
+        cut.FindAll("button.btn-box").First(b => b.TextContent == "හ‍රි වැරදි").Click();
+        Assert.Contains("Correct Answers", cut.Markup);
+        Assert.Equal(2, cut.FindComponents<MapViewer>().Count);
+    }
+
+    [Fact]
+    public void RiverPointer_places_a_label_where_tapped()
+    {
+        JSInterop.Setup<string>("GetPosition").SetResult("54,72");
+        var cut = Render<RiverPointer>();
+        cut.WaitForAssertion(() => cut.Find(".list-group-item-action:not(.active)"));
+        cut.FindAll("a.list-group-item-action").First(a => a.TextContent.Contains("Sri Lanka Rivers")).Click();
+        cut.WaitForAssertion(() => cut.Find("#mapSvg"));
+        Tap(cut, $"path[stroke-width='300'][d='{RiverData("rv-walawe")}']");
+        Tap(cut, "#FSPnl");
+        Tap(cut, "input[name='btnout']");
+        cut.WaitForAssertion(() => Assert.Contains("sl-rivers-ly.rv.json", cut.Find("input[name='btnout']").GetAttribute("value")));
+        var points = System.Text.Json.JsonSerializer.Deserialize<RiverPoints>(cut.Find("textarea").TextContent);
+        Assert.Equal(("120", "160", "0"), (points.Points["rv-walawe"].X, points.Points["rv-walawe"].Y, points.Points["rv-walawe"].Rot));
+        Assert.Equal("700", points.Points["rv-kelani"].Y);
+    }
+
+    [Fact]
+    public void TestEnd_shows_stars_and_shares_through_the_shell()
+    {
+        var cut = Render<TestEnd>(ps => ps.Add(p => p.StarValue, 7).Add(p => p.ShareLink, "http://app/practice/sl1/9").Add(p => p.ShareQRLink, "http://app/practice/sl1/9"));
+        Assert.Equal(new[] { "img/star1.png", "img/star1.png", "img/star3.png" }, cut.FindAll("img[src^='img/star']").Select(i => i.GetAttribute("src")));
+        Assert.StartsWith("data:image/png;base64,", cut.Find("img[src^='data:']").GetAttribute("src"));
+        cut.Find("button").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Shared", cut.Markup));
+        Assert.Contains("share http://app/practice/sl1/9", StubHost.Events);
+    }
+}
