@@ -54,5 +54,15 @@ public abstract class AppTest : BunitContext
         cut.InvokeAsync(() => cut.Find(selector).Click()).Wait();
     }
 
+    /// <summary>Waits for what no render announces (navigation, downloads, the stand-ins' log).</summary>
+    protected static void Eventually(Action assert)
+    {
+        for (var end = DateTime.Now.AddSeconds(15); ; Thread.Sleep(100))
+        {
+            try { assert(); return; }
+            catch (Exception) when (DateTime.Now < end) { }
+        }
+    }
+
     protected string Uri => Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().Uri;
 }
