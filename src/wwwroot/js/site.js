@@ -5,9 +5,8 @@ function animatethis(selector, ms) {
     setInterval(function () {
         var el = document.querySelector(selector);
         if (!el || !el.firstElementChild) return;
-        var step = el.firstElementChild.offsetWidth;
-        var next = el.scrollLeft + step;
-        el.scrollLeft = next + el.clientWidth > el.scrollWidth + 1 ? 0 : next;
+        var atEnd = el.scrollLeft + el.clientWidth >= el.scrollWidth - 1;
+        el.scrollLeft = atEnd ? 0 : el.scrollLeft + el.firstElementChild.offsetWidth;
     }, ms);
 }
 
