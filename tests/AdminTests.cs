@@ -15,18 +15,18 @@ public class AdminTests : AppTest
     {
         var cut = Render<GetTest>();
         cut.WaitForAssertion(() => Assert.Contains("Get Tests", cut.Markup));
-        for (int i = 0; i < 19; i++) cut.FindAll("#Advi img")[0].Click();
+        for (int i = 0; i < 19; i++) cut.Tap("#Advi img");
         Assert.False(kore.AdminEnabled);
-        cut.FindAll("#Advi img")[0].Click();
-        Assert.True(kore.AdminEnabled);
+        cut.Tap("#Advi img");
+        Eventually(() => Assert.True(kore.AdminEnabled));
         Assert.Equal("http://localhost/Define", Uri);
 
-        for (int i = 0; i < 20; i++) cut.FindAll("#Advi img")[1].Click();
-        Assert.True(kore.AdminPanel);
+        for (int i = 0; i < 20; i++) cut.Tap("#Advi img:nth-child(2)");
+        Eventually(() => Assert.True(kore.AdminPanel));
         Assert.Equal("http://localhost/AdminPanel", Uri);
 
         Assert.True(await FileClient.WriteFile(Kore.AdDisableFile, "false"));
-        for (int i = 0; i < 20; i++) cut.FindAll("#Advi img")[2].Click();
+        for (int i = 0; i < 20; i++) cut.Tap("#Advi img:nth-child(3)");
         Eventually(() => Assert.Equal("true", FileClient.ReadFile(Kore.AdDisableFile).Result));
     }
 
@@ -47,33 +47,32 @@ public class AdminTests : AppTest
         JSInterop.Setup<string>("GetPosition").SetResult("100,100");
         var cut = Render<Define>();
         cut.WaitForAssertion(() => cut.Find("a.list-group-item"));
-        cut.FindAll("a.list-group-item").First(a => a.TextContent == "Sri Lanka Rivers").Click();
+        cut.Tap("a.list-group-item", a => a.TextContent == "Sri Lanka Rivers");
         cut.WaitForAssertion(() => cut.Find("#FSPnl"));
-        Tap(cut, "#FSPnl");
+        cut.Tap("#FSPnl");
         Assert.Empty(cut.Instance.DM.Markers);
 
-        var inputs = cut.FindAll("input[type='text']");
-        inputs[3].Change("Ella");
-        Tap(cut, "#FSPnl");
-        Tap(cut, "#FSPnl");
+        cut.Type("input[placeholder^='Name of the next']", "Ella");
+        cut.Tap("#FSPnl");
+        cut.Tap("#FSPnl");
         Eventually(() => Assert.Equal(2, cut.Instance.DM.Markers.Count));
         var keys = cut.Instance.DM.Markers.Keys.ToList();
         Assert.EndsWith("#", keys[0]);
         Assert.Equal("#" + keys[0] + "0", keys[1]);
         Assert.Equal(("250", "250"), (cut.Instance.DM.Markers[keys[0]].X, cut.Instance.DM.Markers[keys[0]].Y));
 
-        cut.FindAll("input[type='text']")[3].Change("Kalu");
-        cut.Find("button.btn-box").Click();
+        cut.Type("input[placeholder^='Name of the next']", "Kalu");
+        cut.Tap("button.btn-box");
         var kelani = kore.CachedLayers["sl-rivers-ly"].DefaultEntities()[0].Data;
-        Tap(cut, $"path[stroke-width='300'][d='{kelani}']");
+        cut.Tap($"path[stroke-width='300'][d='{kelani}']");
         Eventually(() => Assert.True(cut.Instance.DM.Rivers.ContainsKey("rv-kelani")));
         var label = cut.Instance.DM.Rivers["rv-kelani"];
         Assert.Equal(("Kalu", "280", "700", "80"), (label.Name, label.X, label.Y, label.Rot));
 
-        cut.FindAll("input[type='text']")[0].Change("Define Test");
-        cut.FindAll("input[type='text']")[2].Change("O/L, hills");
-        cut.Find("input[type='password']").Change(Password);
-        cut.FindAll("button").First(b => b.TextContent == "Upload").Click();
+        cut.Type("input[placeholder='Name']", "Define Test");
+        cut.Type("input[placeholder^='Tags']", "O/L, hills");
+        cut.Type("input[type='password']", Password);
+        cut.Tap("button", b => b.TextContent == "Upload");
         cut.WaitForAssertion(() => Assert.StartsWith("200", cut.Find("h5").TextContent));
 
         var id = cut.Instance.DM.ID;
@@ -98,20 +97,20 @@ public class AdminTests : AppTest
         kore.AdminPanel = true;
         var cut = Render<AdminPanel>();
         cut.WaitForAssertion(() => cut.Find("input[type='password']"));
-        cut.Find("input[type='password']").Change("wrong");
-        cut.Find("button").Click();
+        cut.Type("input[type='password']", "wrong");
+        cut.Tap("button");
         cut.WaitForAssertion(() => Assert.Contains("401", cut.Find("h5").TextContent));
         Assert.Empty(cut.FindAll(".list-group-item"));
 
-        cut.Find("input[type='password']").Change(Password);
-        cut.Find("button").Click();
+        cut.Type("input[type='password']", Password);
+        cut.Tap("button");
         cut.WaitForAssertion(() => Assert.Contains("To Delete (" + dm.ID + ")", cut.Markup));
         Assert.Equal(5, cut.FindAll(".list-group-item").Count);
 
-        cut.FindAll(".list-group-item").Single(i => i.TextContent.Contains("To Delete")).QuerySelector("button").Click();
+        cut.Tap(".list-group-item button", b => b.ParentElement.TextContent.Contains("To Delete"));
         cut.WaitForAssertion(() => Assert.StartsWith("200", cut.Find("h5").TextContent));
         Assert.Equal(4, cut.FindAll(".list-group-item").Count);
-        cut.FindAll("button").First(b => b.TextContent == "Reload").Click();
+        cut.Tap("button", b => b.TextContent == "Reload");
         cut.WaitForAssertion(() => Assert.Equal("App has been updated", cut.Find("h5").TextContent));
         Assert.DoesNotContain(dm.ID, kore.DStore.Definitions.Keys);
     }

@@ -1,4 +1,7 @@
+using AngleSharp.Dom;
 using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Tormeria.Maps.Stubs;
@@ -31,6 +34,27 @@ public static class StubRunner
 }
 
 /// <summary>
+/// Clicks and typing that wait until the component's handler has run.
+/// </summary>
+public static class Ui
+{
+    static IElement Pick(IRenderedComponent<IComponent> cut, string selector, Func<IElement, bool> which) =>
+        cut.FindAll(selector).First(e => which == null || which(e));
+
+    public static void Tap(this IRenderedComponent<IComponent> cut, string selector, Func<IElement, bool> which = null)
+    {
+        cut.WaitForAssertion(() => Pick(cut, selector, which));
+        cut.InvokeAsync(() => Pick(cut, selector, which).ClickAsync(new MouseEventArgs())).Wait();
+    }
+
+    public static void Type(this IRenderedComponent<IComponent> cut, string selector, string value, Func<IElement, bool> which = null)
+    {
+        cut.WaitForAssertion(() => Pick(cut, selector, which));
+        cut.InvokeAsync(() => Pick(cut, selector, which).ChangeAsync(new ChangeEventArgs { Value = value })).Wait();
+    }
+}
+
+/// <summary>
 /// Components get the one Kore as Program.cs joins it; the stand-ins answer over HTTP.
 /// </summary>
 public abstract class AppTest : BunitContext
@@ -47,13 +71,6 @@ public abstract class AppTest : BunitContext
         DefaultWaitTimeout = TimeSpan.FromSeconds(15);
     }
 
-    /// <summary>Clicks the element once it is there, inside the renderer so no render comes between.</summary>
-    protected static void Tap(IRenderedComponent<Microsoft.AspNetCore.Components.IComponent> cut, string selector)
-    {
-        cut.WaitForAssertion(() => cut.Find(selector));
-        cut.InvokeAsync(() => cut.Find(selector).Click()).Wait();
-    }
-
     /// <summary>Waits for what no render announces (navigation, downloads, the stand-ins' log).</summary>
     protected static void Eventually(Action assert)
     {
@@ -64,5 +81,5 @@ public abstract class AppTest : BunitContext
         }
     }
 
-    protected string Uri => Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().Uri;
+    protected string Uri => Services.GetRequiredService<NavigationManager>().Uri;
 }

@@ -13,7 +13,7 @@ public class ComboBoxTests : BunitContext
             .Add(c => c.Text, "Pick")
             .Add(c => c.DataSource, new List<string> { "a", "b", "c" })
             .Add(c => c.ValueChanged, v => chosen = v));
-        cut.Find("select").Change("b");
+        cut.Type("select", "b");
         Assert.Equal("b", chosen);
         Assert.Equal("b", cut.Instance.SelectedValue);
         Assert.Equal(1, cut.Instance.SelectedIndex);

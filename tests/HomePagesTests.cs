@@ -20,20 +20,20 @@ public class HomePagesTests : AppTest
         cut.WaitForAssertion(() => Assert.Equal(new[] { "sl1", "sl2", "world1", "sltest" }, Listed(cut)));
         Assert.Equal("World Cities", cut.Find("a[href='/TakeATest/map/world1'] .mapItem-name").TextContent.Trim());
 
-        cut.FindAll("input[name='edulevel']")[1].Click();
+        cut.Tap("input[name='edulevel']", e => e.ParentElement.TextContent.Contains("O / L"));
         Assert.Equal(new[] { "sl1", "world1" }, Listed(cut));
-        cut.FindAll("input[name='edulevel']")[2].Click();
+        cut.Tap("input[name='edulevel']", e => e.ParentElement.TextContent.Contains("A / L"));
         Assert.Equal(new[] { "sl2" }, Listed(cut));
-        cut.FindAll("input[name='edulevel']")[0].Click();
+        cut.Tap("input[name='edulevel']");
 
-        cut.Find("h2.pull-right").Click();
+        cut.Tap("h2.pull-right");
         Assert.Equal("SL Maps", cut.Find("td.text-center h2").TextContent);
         Assert.Equal(new[] { "sl1", "sl2", "sltest" }, Listed(cut));
-        cut.Find("h2.pull-right").Click();
+        cut.Tap("h2.pull-right");
         Assert.Equal(new[] { "world1" }, Listed(cut));
-        cut.Find("h2.pull-left").Click();
-        cut.Find("h2.pull-left").Click();
-        cut.Find("h2.pull-left").Click();
+        cut.Tap("h2.pull-left");
+        cut.Tap("h2.pull-left");
+        cut.Tap("h2.pull-left");
         Assert.Equal("Europe Maps", cut.Find("td.text-center h2").TextContent);
         Assert.Empty(Listed(cut));
         Assert.Equal("1", cut.FindAll(".badge.pull-right")[3].TextContent);
@@ -46,8 +46,8 @@ public class HomePagesTests : AppTest
         Eventually(() => Assert.Equal(4, kore.CachedDMs.Count));
         void Search(string text)
         {
-            cut.Find("input[placeholder='Search Maps, Places...']").Change(text);
-            cut.Find("button.btn-box.pull-right").Click();
+            cut.Type("input[placeholder='Search Maps, Places...']", text);
+            cut.Tap("button.btn-box.pull-right");
         }
         Search("cOLOMBO");
         cut.WaitForAssertion(() => Assert.Contains("Showing Results For 'cOLOMBO'", cut.Markup));
@@ -57,7 +57,7 @@ public class HomePagesTests : AppTest
         Search("nowhere");
         cut.WaitForAssertion(() => Assert.Contains("Opps!!! No Maps Found!...", cut.Markup));
 
-        cut.Find(".alert-info p.pull-right").Click();
+        cut.Tap(".alert-info p.pull-right");
         Assert.Equal(4, Listed(cut).Length);
         Assert.DoesNotContain("Showing Results For", cut.Markup);
     }
@@ -68,8 +68,8 @@ public class HomePagesTests : AppTest
         var cut = Render<Pages.Index>();
         cut.WaitForAssertion(() => cut.Find("#collapseser"));
         StubHost.Events.Clear();
-        cut.FindAll("button").First(b => b.TextContent == "Contact Us").Click();
-        cut.FindAll("button").First(b => b.TextContent == "About Us").Click();
+        cut.Tap("button", b => b.TextContent == "Contact Us");
+        cut.Tap("button", b => b.TextContent == "About Us");
         Eventually(() => Assert.Equal(2, StubHost.Events.Count(e => e == "open https://team.example")));
         Assert.StartsWith("data:image/png;base64,", cut.Find("#collapseser img").GetAttribute("src"));
     }
@@ -79,11 +79,11 @@ public class HomePagesTests : AppTest
     {
         var cut = Render<GetTest>(ps => ps.Add(p => p.ParaTstType, "Practice"));
         cut.WaitForAssertion(() => cut.Find(".list-group-item"));
-        cut.FindAll("a.list-group-item").First(a => a.TextContent == "Sri Lanka Rivers").Click();
+        cut.Tap("a.list-group-item", a => a.TextContent == "Sri Lanka Rivers");
         Assert.Equal("/Practice/sl1-sl2", cut.Find("a.btn-course").GetAttribute("href"));
         Assert.DoesNotContain("Sri Lanka Test", cut.Markup);
 
-        cut.FindAll("a.list-group-item").First(a => a.TextContent == "Sri Lanka A/L").Click();
+        cut.Tap("a.list-group-item", a => a.TextContent == "Sri Lanka A/L");
         Assert.Equal("/Practice/sl1", cut.Find("a.btn-course").GetAttribute("href"));
     }
 
@@ -104,7 +104,7 @@ public class HomePagesTests : AppTest
         cut.WaitForAssertion(() => cut.Find("img[src='img/no_internet_Hi.png']"));
         Assert.Contains("No Internet", cut.Markup);
         kore.MapStoreBase = StubRunner.Store;
-        cut.Find("button").Click();
+        cut.Tap("button");
         cut.WaitForAssertion(() => Assert.Contains("There is no Error", cut.Markup));
     }
 
@@ -127,9 +127,9 @@ public class HomePagesTests : AppTest
         var nav = Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>();
         nav.NavigateTo("/intro");
         var cut = Render<Intro>();
-        for (int i = 0; i < 24; i++) cut.FindAll("img").Last().Click();
+        for (int i = 0; i < 24; i++) cut.Tap("div#fh5co-about:last-of-type img");
         Assert.EndsWith("/intro", Uri);
-        cut.FindAll("img").Last().Click();
+        cut.Tap("div#fh5co-about:last-of-type img");
         Eventually(() => Assert.Equal("http://localhost/", Uri));
         Assert.True(kore.IsInit);
     }

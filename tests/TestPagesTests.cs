@@ -20,9 +20,9 @@ public class TestPagesTests : AppTest
         Assert.Equal(all.OrderBy(k => k), placed.OrderBy(k => k));
         Assert.Contains("Colombo", cut.Find("svg").TextContent);
 
-        cut.Find("td[style='text-align:right']").Click();
+        cut.Tap("td[style='text-align:right']");
         Assert.Equal(1, cut.Instance.CurDMPage);
-        cut.Find("td[style='text-align:right']").Click();
+        cut.Tap("td[style='text-align:right']");
         Assert.Equal(0, cut.Instance.CurDMPage);
     }
 
@@ -49,18 +49,18 @@ public class TestPagesTests : AppTest
             {
                 if (markerQuestions++ == 1)
                 {
-                    Tap(cut, "#BackPnl");
+                    cut.Tap("#BackPnl");
                     Assert.Equal(5, cut.Instance.ResultScore);
                     expected += 5;
                 }
                 else expected += 10;
-                Tap(cut, "circle");
+                cut.Tap("circle");
             }
             else
             {
                 river = true;
                 var id = cut.Instance.SelectRiver.ID;
-                Tap(cut, $"path[stroke-width='300'][d='{RiverData(id)}']");
+                cut.Tap($"path[stroke-width='300'][d='{RiverData(id)}']");
                 expected += 10;
             }
             Assert.Equal(expected, cut.Instance.TotalScore);
@@ -75,13 +75,13 @@ public class TestPagesTests : AppTest
     {
         var cut = Render<Practice>(ps => ps.Add(p => p.DMPara, "world1").Add(p => p.seed, "3"));
         cut.WaitForAssertion(() => Assert.Equal(3, cut.Instance.step));
-        for (int i = 0; i < 3; i++) cut.Find("input[value='Use Hint']").Click();
+        for (int i = 0; i < 3; i++) cut.Tap("input[value='Use Hint']");
         Assert.Equal(0, cut.Instance.HintCount);
         Assert.Equal(5, cut.Instance.ResultScore);
         Assert.Equal("#ff000066", cut.Find("circle").GetAttribute("fill"));
-        cut.Find("button.btn-success[data-dismiss='modal']").Click();
+        cut.Tap("button.btn-success[data-dismiss='modal']");
         cut.WaitForAssertion(() => Assert.Equal(5, cut.Instance.HintCount));
-        for (int i = 0; i < 4; i++) cut.Find("#BackPnl").Click();
+        for (int i = 0; i < 4; i++) cut.Tap("#BackPnl");
         Assert.Equal(4, cut.Instance.step);
         Assert.Equal("Too many tries", cut.Instance.msg);
     }
@@ -92,26 +92,25 @@ public class TestPagesTests : AppTest
         JSInterop.Setup<string>("GetPosition").SetResult("10,10");
         var cut = Render<Challenge>(ps => ps.Add(p => p.DMPara, "sl1").Add(p => p.seed, "5").Add(p => p.mkrcount, "2").Add(p => p.rivercount, "1"));
         cut.WaitForAssertion(() => Assert.Contains("0 / 3", cut.Markup));
-        var rows = cut.FindAll("tbody tr");
-        Assert.Equal(3, rows.Count);
+        Assert.Equal(3, cut.FindAll("tbody tr").Count);
 
-        rows[0].Click();
-        Tap(cut, "circle[r='50']");
+        cut.Tap("tbody tr");
+        cut.Tap("circle[r='50']");
         Assert.Contains("1 / 3", cut.Markup);
 
-        cut.FindAll("tbody tr")[1].Click();
-        Tap(cut, "#FSPnl");
+        cut.Tap("tbody tr:nth-child(2)");
+        cut.Tap("#FSPnl");
         Assert.Contains("2 / 3", cut.Markup);
 
-        cut.FindAll("tbody tr")[2].Click();
+        cut.Tap("tbody tr:nth-child(3)");
         var riverId = cut.FindAll("tbody tr")[2].TextContent.Contains("Kelani") ? "rv-kelani" : "rv-mahaweli";
-        Tap(cut, $"path[stroke-width='300'][d='{RiverData(riverId)}']");
-        Tap(cut, "input.btn-box");
+        cut.Tap($"path[stroke-width='300'][d='{RiverData(riverId)}']");
+        cut.Tap("input.btn-box");
 
         cut.WaitForAssertion(() => Assert.Contains("2 / 3", cut.Find("h1.floating-ani, .floating-ani h1").TextContent));
         var link = cut.FindComponent<ShareDialog>().Instance.Url;
         Assert.EndsWith("challenge/sl1/5/2/1", link);
-        cut.FindAll("button.btn-box").First(b => b.TextContent == "හ‍රි වැරදි").Click();
+        cut.Tap("button.btn-box", b => b.TextContent == "හ‍රි වැරදි");
         Assert.Contains("Correct Answers", cut.Markup);
         Assert.Equal(2, cut.FindComponents<MapViewer>().Count);
     }
@@ -122,11 +121,11 @@ public class TestPagesTests : AppTest
         JSInterop.Setup<string>("GetPosition").SetResult("54,72");
         var cut = Render<RiverPointer>();
         cut.WaitForAssertion(() => cut.Find(".list-group-item-action:not(.active)"));
-        cut.FindAll("a.list-group-item-action").First(a => a.TextContent.Contains("Sri Lanka Rivers")).Click();
+        cut.Tap("a.list-group-item-action", a => a.TextContent.Contains("Sri Lanka Rivers"));
         cut.WaitForAssertion(() => cut.Find("#mapSvg"));
-        Tap(cut, $"path[stroke-width='300'][d='{RiverData("rv-walawe")}']");
-        Tap(cut, "#FSPnl");
-        Tap(cut, "input[name='btnout']");
+        cut.Tap($"path[stroke-width='300'][d='{RiverData("rv-walawe")}']");
+        cut.Tap("#FSPnl");
+        cut.Tap("input[name='btnout']");
         cut.WaitForAssertion(() => Assert.Contains("sl-rivers-ly.rv.json", cut.Find("input[name='btnout']").GetAttribute("value")));
         var points = System.Text.Json.JsonSerializer.Deserialize<RiverPoints>(cut.Find("textarea").TextContent);
         Assert.Equal(("120", "160", "0"), (points.Points["rv-walawe"].X, points.Points["rv-walawe"].Y, points.Points["rv-walawe"].Rot));
@@ -139,7 +138,7 @@ public class TestPagesTests : AppTest
         var cut = Render<TestEnd>(ps => ps.Add(p => p.StarValue, 7).Add(p => p.ShareLink, "http://app/practice/sl1/9").Add(p => p.ShareQRLink, "http://app/practice/sl1/9"));
         Assert.Equal(new[] { "img/star1.png", "img/star1.png", "img/star3.png" }, cut.FindAll("img[src^='img/star']").Select(i => i.GetAttribute("src")));
         Assert.StartsWith("data:image/png;base64,", cut.Find("img[src^='data:']").GetAttribute("src"));
-        cut.Find("button").Click();
+        cut.Tap("button");
         cut.WaitForAssertion(() => Assert.Contains("Shared", cut.Markup));
         Assert.Contains("share http://app/practice/sl1/9", StubHost.Events);
     }
