@@ -19,6 +19,9 @@ public class TestPagesTests : AppTest
         var all = new[] { "sl1", "sl2" }.SelectMany(id => kore.CachedDMs[id].Markers.Keys);
         Assert.Equal(all.OrderBy(k => k), placed.OrderBy(k => k));
         Assert.Contains("Colombo", cut.Find("svg").TextContent);
+        var labels = cut.FindAll("svg text").Select(t => t.TextContent.Trim()).ToList();
+        Assert.Equal(2, labels.Count(l => l == "Kandy"));
+        Assert.DoesNotContain(labels, l => l.Contains('#'));
 
         cut.Tap("td[style='text-align:right']");
         Assert.Equal(1, cut.Instance.CurDMPage);

@@ -221,7 +221,7 @@ namespace Tormeria.Maps.Pages
                                 // 5-unit dot.
                                 __builder.AddAttribute(87, "transform", "translate(10,10)");
                                 __builder.AddContent(88, " ");
-                                __builder.AddContent(89, marker.Name);
+                                __builder.AddContent(89, defMap.ResolveMarkerID(marker).Name);
                                 __builder.AddContent(90, " ");
                                 __builder.CloseElement();
                                 __builder.AddMarkupContent(91, "\r\n                            ");

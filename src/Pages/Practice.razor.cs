@@ -627,7 +627,7 @@ namespace Tormeria.Maps.Pages
             }
 
             // The element behind the "aud1" ID that ElementCLicked plays on each miss.
-            builder.AddMarkupContent(140, "        <audio class=\"hide\" src=\"audio/wrong1.mp3\" id=\"aud1\"></audio>\r\n");
+            builder.AddMarkupContent(140, "        <audio class=\"hide\" src=\"audio/wrong2.mp3\" id=\"aud1\"></audio>\r\n");
             RenderHintModal(builder);
         }
 
