@@ -56,7 +56,8 @@ namespace Tormeria.Maps
         public bool IsInit = false;
         /// <summary>
         /// IsInit is set before the downloads, so a second call made while loading returns 0 at
-        /// once. Download failures clear it again so a later call can retry.
+        /// once. Download failures and a store of another version clear it again so a later call
+        /// rechecks.
         /// </summary>
         public async Task<int> Init(bool checkApp = true)
         {
@@ -82,13 +83,14 @@ namespace Tormeria.Maps
 
             // A timestamp suffix makes the two store files bypass any cached copy.
             SubVersionSuffix = "?v=" + DateTime.Now.ToBinary().ToString();
-            var Http = new HttpClient();
+            using var Http = new HttpClient();
             try
             {
                 var json = await Http.GetStringAsync(MapStoreBase + "MapStore.json" + SubVersionSuffix);
                 MStore = JsonSerializer.Deserialize<MapStore>(json, JsonOptions);
                 if (MStore.Version != Version)
                 {
+                    IsInit = false;
                     return 409;
                 }
 
@@ -192,11 +194,11 @@ namespace Tormeria.Maps
 
         public async Task<TransmitRes> TransmitSvr<T>(Transmit<T> tr)
         {
-            var Http = new HttpClient();
+            using var Http = new HttpClient();
             try
             {
                 // Cmd is appended to ServerURL as the request path.
-                var resp = await Http.PostAsJsonAsync<Transmit<T>>(ServerURL + tr.Cmd, tr);
+                using var resp = await Http.PostAsJsonAsync<Transmit<T>>(ServerURL + tr.Cmd, tr);
                 if (resp.IsSuccessStatusCode)
                 {
                     var jsr = await resp.Content.ReadAsStringAsync();
@@ -245,7 +247,7 @@ namespace Tormeria.Maps
                 {
                     var url = MapStoreBase + mc.Land + ".ly.json" + SubVersionSuffix;
                     try {
-                        var Http = new HttpClient();
+                        using var Http = new HttpClient();
                         var json = await Http.GetStringAsync(url);
                         land = JsonSerializer.Deserialize<MapLayer>(json, JsonOptions);
                         CachedLayers[mc.Land] = land;
@@ -272,7 +274,7 @@ namespace Tormeria.Maps
                 var url = MapStoreBase + mc.Rivers + ".ly.json"+ SubVersionSuffix;
                 try
                     {
-                        var Http = new HttpClient();
+                        using var Http = new HttpClient();
                         var json = await Http.GetStringAsync(url);
                         rivers = JsonSerializer.Deserialize<MapLayer>(json, JsonOptions);
                         CachedLayers[mc.Rivers] = rivers;
@@ -310,7 +312,7 @@ namespace Tormeria.Maps
                 var url = MapStoreBase + lyid + ".rv.json" + SubVersionSuffix;
                 try
                 {
-                    var Http = new HttpClient();
+                    using var Http = new HttpClient();
                     var json = await Http.GetStringAsync(url);
                     rps = JsonSerializer.Deserialize<RiverPoints>(json, JsonOptions);
                     CachedRPs[lyid] = rps;
@@ -383,7 +385,7 @@ namespace Tormeria.Maps
             var url = MapStoreBase + dmc.ID + ".dm.json"+ SubVersionSuffix;
             try
             {
-                var Http = new HttpClient();
+                using var Http = new HttpClient();
                 var json = await Http.GetStringAsync(url);
                 var DM = JsonSerializer.Deserialize<DefinedMap>(json, JsonOptions);
                 // Caches only on success. On failure null is returned, nothing is cached, and the

@@ -60,13 +60,11 @@ namespace Tormeria.Maps
                 w += p;
                 Weights.Add((w, d)); // Cumulativs Weigths 
             }
-            // TotAll can be larger than MaxWeight, so GetRandom can give values that Next handles
-            // with its fallback.
             TotAll += TotRvs;
             MaxWeight = w;
         }
 
-        public int GetRandom() => random.Next(0, TotAll);
+        public int GetRandom() => random.Next(0, MaxWeight);
 
         public MarkerMachineResult Next(int r)
         {
@@ -85,7 +83,7 @@ namespace Tormeria.Maps
             if (mmr.dm == null)
             {
                 Console.WriteLine("MarkerMachine.Next Warning : Random out of range : Fixed");
-                mmr.dm = Weights.Last().Item2;
+                mmr.dm = Weights.Last(w => DMSizes[w.Item2.ID] > 0).Item2;
             }
             // Got DM - Fill Random with MarkerCount for DM
             var msz = DMSizes[mmr.dm.ID];

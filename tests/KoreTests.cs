@@ -30,7 +30,9 @@ public class KoreTests
 
         var v2 = Directory.CreateDirectory(Path.Combine(StubHost.WorkDir, "mapstore", "v2")).FullName;
         File.WriteAllText(Path.Combine(v2, "MapStore.json"), "{\"Version\":\"002\"}");
-        Assert.Equal(409, await new Kore { MapStoreBase = StubRunner.Store + "v2/" }.Init());
+        var other = new Kore { MapStoreBase = StubRunner.Store + "v2/" };
+        Assert.Equal(409, await other.Init());
+        Assert.Equal(409, await other.Init());
     }
 
     [Fact]
@@ -117,6 +119,8 @@ public class KoreTests
         Assert.Contains("cache clear", StubHost.Events);
         Assert.True(await OpenLinkClient.OpenLink("https://team.example"));
         Assert.Contains("open https://team.example", StubHost.Events);
+        Assert.True(await OpenLinkClient.OpenLink("https://team.example/?a=1&b=2#top"));
+        Assert.Contains("open https://team.example/?a=1&b=2#top", StubHost.Events);
         Assert.True(await ShareClient.Share("look"));
         Assert.False(await ShareClient.Share(""));
         Assert.False(await ShareClient.Share(null));

@@ -64,6 +64,8 @@ public class MapRulesTests
         var mm = new MarkerMachine(new() { ["a"] = a, ["b"] = b, ["c"] = c }, 1);
         Assert.Equal(new[] { 3, 3, 8 }, mm.Weights.Select(w => w.Item1));
         Assert.Equal(8, mm.MaxWeight);
+        // Out of range falls back to the last map that has places, not to an empty one.
+        Assert.Same(a, new MarkerMachine(new() { ["a"] = a, ["b"] = b }, 1).Next(5).dm);
 
         // r keeps its overall value: 6 falls in c, and 6 % 5 = 1 is c's second river.
         var river = mm.Next(6);
@@ -91,6 +93,7 @@ public class MapRulesTests
         var mm = new MarkerMachine(new() { ["d"] = dm }, 1);
         Assert.Equal(1, mm.MaxWeight);
         Assert.Equal(3, mm.TotAll);
+        Assert.All(Enumerable.Range(0, 20), _ => Assert.Equal(0, mm.GetRandom()));
         var res = mm.Next(0);
         Assert.Equal(MarkerMachineResult.MarkerList, res.Type);
         Assert.Equal(parent, res.Marker.ID);

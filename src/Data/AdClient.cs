@@ -12,10 +12,10 @@ namespace Tormeria.Maps.Data
     {
         public static async Task<AdStatus> ShowAd(AdType type)
         {
-            HttpClient http = new HttpClient();
+            using HttpClient http = new HttpClient();
             try
             {
-                HttpResponseMessage resp = await http.GetAsync(
+                using HttpResponseMessage resp = await http.GetAsync(
                     $"http://localhost:35647/ShowAD?type={type}");
                 if (resp != null && resp.IsSuccessStatusCode)
                 {

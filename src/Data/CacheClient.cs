@@ -11,11 +11,11 @@ namespace Tormeria.Maps.Data
     {
         public static async Task<bool> ClearCache(bool RelaodAfterClear = false)
         {
-            HttpClient http = new HttpClient();
+            using HttpClient http = new HttpClient();
             try
             {
                 // With the flag set, the action is clear-reload instead of clear.
-                HttpResponseMessage resp = await http.GetAsync(
+                using HttpResponseMessage resp = await http.GetAsync(
                     $"http://localhost:35647/Cache?action="+(RelaodAfterClear?"clear-reload":"clear"));
                 if (resp != null && resp.IsSuccessStatusCode)
                 {

@@ -28,7 +28,7 @@ namespace Tormeria.Maps.Data
         {
             {
                 //http object
-                HttpClient http = new HttpClient();
+                using HttpClient http = new HttpClient();
                 // Failures never throw out of ReadFile: the caller gets null for a missing file, a
                 // load error, a bad status or an exception alike.
                 try
@@ -37,7 +37,7 @@ namespace Tormeria.Maps.Data
                     //http call
                     //http://localhost:35647/File?action=get&file={?filename} -> ?filename=render.file
                     //action=get -> to perform the ReadFile() function
-                    HttpResponseMessage resp = await http.GetAsync("http://localhost:35647/File?action=get&file=" + filename);
+                    using HttpResponseMessage resp = await http.GetAsync("http://localhost:35647/File?action=get&file=" + filename);
 
                     if (resp != null && resp.IsSuccessStatusCode)
                     {
@@ -72,14 +72,14 @@ namespace Tormeria.Maps.Data
         public static async Task<bool> WriteFile(string? filename,string? content)
         {
             //http object
-            HttpClient http = new HttpClient();
+            using HttpClient http = new HttpClient();
             // Only "$OK" means the write worked. Every other reply or failure gives false.
             try
             {
                 //http://localhost:35647/File?action=set&file={?filename}
                 //Http method = 'POST'
                 // action=set , to perform the WriteFile() function
-                HttpResponseMessage resp = await http.PostAsync("http://localhost:35647/File?action=set&file=" + filename ,new StringContent(content));
+                using HttpResponseMessage resp = await http.PostAsync("http://localhost:35647/File?action=set&file=" + filename ,new StringContent(content));
                 if (resp != null && resp.IsSuccessStatusCode)
                 {
                     //Return back with $OK for a good request, else $ER

@@ -18,10 +18,10 @@ namespace Tormeria.Maps.Data
         public static async Task<int> HandShake(int id)
         {
             //Http object
-            HttpClient http = new HttpClient();
+            using HttpClient http = new HttpClient();
             try
             {
-                HttpResponseMessage resp = await http.GetAsync("http://localhost:35647/HandShake?val=" + id);
+                using HttpResponseMessage resp = await http.GetAsync("http://localhost:35647/HandShake?val=" + id);
                 //\ Calls the server with an id
                 //Some processing takes place at the server
                 //The result returns with a http response

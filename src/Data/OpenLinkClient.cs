@@ -9,12 +9,11 @@ namespace Tormeria.Maps.Data
         public static async Task<bool> OpenLink(string url)
         {
             //Http object
-            HttpClient http = new HttpClient();
+            using HttpClient http = new HttpClient();
             try
             {
-                // The url is added without escaping, so any & or # inside it splits the query and
-                // changes what reaches the service.
-                HttpResponseMessage resp = await http.GetAsync("http://localhost:35647/OpenURL?link="+url);
+                // The url is escaped, so any & or # inside it stays part of the link.
+                using HttpResponseMessage resp = await http.GetAsync("http://localhost:35647/OpenURL?link="+Uri.EscapeDataString(url));
                 if (resp != null && resp.IsSuccessStatusCode)
                 {
                     string? code = await resp.Content.ReadAsStringAsync();

@@ -9,12 +9,12 @@ namespace Tormeria.Maps.Data
         public static async Task<bool> Share(string? content)
         {
             //Http object
-            HttpClient http = new HttpClient();
+            using HttpClient http = new HttpClient();
             // A null content throws inside StringContent, which the catch turns into false.
             try
             {
                 // The text is sent as the POST body to the local service's Share endpoint.
-                HttpResponseMessage resp = await http.PostAsync("http://localhost:35647/Share",new StringContent(content));
+                using HttpResponseMessage resp = await http.PostAsync("http://localhost:35647/Share",new StringContent(content));
                 if (resp != null && resp.IsSuccessStatusCode)
                 {
                     string? code = await resp.Content.ReadAsStringAsync();
