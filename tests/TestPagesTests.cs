@@ -58,6 +58,7 @@ public class TestPagesTests : AppTest
                 }
                 else expected += 10;
                 cut.Tap("circle");
+                if (markerQuestions == 1) cut.Tap("circle[r='50']"); // during the result: ignored
             }
             else
             {
@@ -113,9 +114,87 @@ public class TestPagesTests : AppTest
         cut.WaitForAssertion(() => Assert.Contains("2 / 3", cut.Find("h1.floating-ani, .floating-ani h1").TextContent));
         var link = cut.FindComponent<ShareDialog>().Instance.Url;
         Assert.EndsWith("challenge/sl1/5/2/1", link);
+        cut.Tap("button.btn-box", b => b.TextContent == "උත්තර වෙනස් කරන්න");
+        cut.Tap("tbody tr:nth-child(3)");
+        cut.Tap($"path[stroke-width='300'][d='{RiverData("rv-walawe")}']");
+        cut.Tap("input.btn-box");
+        cut.WaitForAssertion(() => Assert.Contains("1 / 3", cut.Find(".floating-ani h1").TextContent));
         cut.Tap("button.btn-box", b => b.TextContent == "හ‍රි වැරදි");
         Assert.Contains("Correct Answers", cut.Markup);
         Assert.Equal(2, cut.FindComponents<MapViewer>().Count);
+    }
+
+    [Fact]
+    public void Challenge_counts_a_river_task_by_its_last_answer()
+    {
+        var cut = Render<Challenge>(ps => ps.Add(p => p.DMPara, "sl1").Add(p => p.seed, "5").Add(p => p.mkrcount, "0").Add(p => p.rivercount, "2"));
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tbody tr").Count));
+        string Id(int row) => cut.FindAll("tbody tr")[row].TextContent.Contains("Kelani") ? "rv-kelani" : "rv-mahaweli";
+        var (first, second) = (Id(0), Id(1));
+        cut.Tap("tbody tr:nth-child(1)");
+        cut.Tap($"path[stroke-width='300'][d='{RiverData("rv-walawe")}']");
+        cut.Tap("tbody tr:nth-child(2)");
+        cut.Tap($"path[stroke-width='300'][d='{RiverData(second)}']");
+        cut.Tap("input.btn-box");
+        cut.WaitForAssertion(() => Assert.Contains("1 / 2", cut.Find(".floating-ani h1").TextContent));
+
+        // The right answer is changed to the other picked river.
+        cut.Tap("button.btn-box", b => b.TextContent == "උත්තර වෙනස් කරන්න");
+        cut.Tap("tbody tr:nth-child(2)");
+        cut.Tap($"path[stroke-width='300'][d='{RiverData(first)}']");
+        cut.Tap("input.btn-box");
+        cut.WaitForAssertion(() => Assert.Contains("0 / 2", cut.Find(".floating-ani h1").TextContent));
+    }
+
+    [Fact]
+    public async Task Learn_and_Practice_open_definitions_whose_rivers_are_missing_or_not_drawn()
+    {
+        var noRivers = new DefinedMap { ID = "norivers", Name = "No Rivers", MapID = "sl-rivers", Tag = new(), Rivers = null };
+        noRivers.AddMarker(500, 500, 50, "Ella");
+        var undrawn = new DefinedMap { ID = "undrawn", Name = "Undrawn River", MapID = "sl-rivers", Tag = new() };
+        undrawn.AddRiverMarker("rv-other", 100, 100, 0, "Other");
+        Assert.Equal(200, (await kore.UploadDM("sithiyam-admin", noRivers)).Code);
+        Assert.Equal(200, (await kore.UploadDM("sithiyam-admin", undrawn)).Code);
+        try
+        {
+            var learn = Render<Learn>(ps => ps.Add(p => p.DMPara, noRivers.ID));
+            learn.WaitForAssertion(() => Assert.Equal(2, learn.Instance.step));
+            learn.WaitForAssertion(() => Assert.Contains("Ella", learn.Find("svg").TextContent));
+
+            // A river the base map does not draw: four wrong rivers, then Go to Next ends the round.
+            var practice = Render<Practice>(ps => ps.Add(p => p.DMPara, undrawn.ID).Add(p => p.seed, "1"));
+            practice.WaitForAssertion(() => Assert.Equal(2, practice.Instance.SelectMode));
+            for (int i = 0; i < 4; i++) practice.Tap($"path[stroke-width='300'][d='{RiverData("rv-kelani")}']");
+            practice.Tap("input[value='Go to Next']");
+            practice.WaitForAssertion(() => Assert.Equal(5, practice.Instance.step), TimeSpan.FromSeconds(5));
+        }
+        finally
+        {
+            await kore.Init();
+            await kore.DeleteDM("sithiyam-admin", noRivers.ID);
+            await kore.DeleteDM("sithiyam-admin", undrawn.ID);
+        }
+    }
+
+    [Fact]
+    public void MapViewer_shows_a_missing_map_keeps_a_size_and_reads_taps_in_any_culture()
+    {
+        var none = Render<MapViewer>(ps => ps.Add(p => p.VS, new ViewerSettings()));
+        none.WaitForAssertion(() => Assert.Contains("Map not selected", none.Find(".alert-danger").TextContent));
+
+        kore.Init().Wait();
+        JSInterop.Setup<string>("GetPosition").SetResult("100.5,50.5");
+        (string x, string y) tapped = default;
+        var cut = Render<MapViewer>(ps => ps.Add(p => p.VS, new ViewerSettings { MapID = "sl-rivers", Width = 600, Height = 800, ShowFSP = true })
+            .Add(p => p.Clicked, (x, y, type) => tapped = (x, y)));
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try { cut.Tap("#FSPnl"); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(("201", "101"), tapped);
+
+        for (int i = 0; i < 4; i++) cut.Tap("#zoomOut");
+        Assert.True(int.Parse(cut.Find("svg").GetAttribute("width")) > 0);
     }
 
     [Fact]

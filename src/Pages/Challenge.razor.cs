@@ -447,7 +447,7 @@ namespace Tormeria.Maps.Pages
                             {
                                 //Add
                                 VS.DefinedMap.Rivers[rm.ID] = rm;
-                                CorrectRivers.Remove(rm.ID);
+                                CorrectRivers.Remove(TskRiver.ID);
                                 // A wrong answer is stored under the clicked river's ID, and
                                 // WrongRivers maps the task's ID to it. That lets the next attempt
                                 // remove it, and lets the list mark the task as answered.
@@ -457,7 +457,7 @@ namespace Tormeria.Maps.Pages
                         }
                         else
                         {
-                            if (map.Rivers != null)
+                            if (map.RvPoints != null)
                             {
                                 RiverPoint rp;
                                 if (map.RvPoints.Points.TryGetValue(y, out rp))
@@ -472,7 +472,7 @@ namespace Tormeria.Maps.Pages
                                     };
 
                                     VS.DefinedMap.Rivers[rm.ID] = rm;
-                                    CorrectRivers.Remove(rm.ID);
+                                    CorrectRivers.Remove(TskRiver.ID);
                                     WrongRivers[TskRiver.ID] = rm.ID;
                                     Console.WriteLine("wrong river " + rm.Name + " inserted fake");
                                 }

@@ -530,6 +530,7 @@ namespace Tormeria.Maps.Pages
                     }
                     else
                     {
+                        MapName = "";
                         Console.WriteLine("GetTest : MapID " + Mapid + " not found in DefinitionStore");
                     }
 

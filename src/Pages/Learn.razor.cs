@@ -272,7 +272,7 @@ namespace Tormeria.Maps.Pages
                 if (DMs.Count == 0 || MapID == "")
                 {
                     Console.WriteLine($"Learn : DM Count {DMs.Count}  MapID {MapID} Para {DMPara}  DMIDs {string.Join(',', DMIDs)}  Error Returning to index");
-                    msg = "Sorry, I cannot load DefinedMaps '" + string.Join(", ", DMs.Keys) + "' of Map '" + MapID + "' ";
+                    msg = "Sorry, I cannot load DefinedMaps '" + string.Join(", ", DMIDs) + "' of Map '" + MapID + "' ";
                     step = -1;
                     StateHasChanged();
                     return;
@@ -364,7 +364,7 @@ namespace Tormeria.Maps.Pages
                                 newPg.Add(dmm.ID, new DefinedMap
                                 {
                                     ID = dmm.ID,
-                                    MapID = dmm.ID,
+                                    MapID = dmm.MapID,
                                     Name = dmm.Name,
                                     Markers = new Dictionary<string, Marker>(),
                                     Rivers =  dmm.Rivers == null ? null : new Dictionary<string, RiverMarker>(),
@@ -379,6 +379,7 @@ namespace Tormeria.Maps.Pages
                 // final marker set of every page.
                 foreach (DefinedMap dm in DMs.Values)
                 {
+                    if (dm.Rivers == null) continue;
                     foreach (RiverMarker rm in dm.Rivers.Values)
                     {
                         bool add = false;
@@ -433,7 +434,7 @@ namespace Tormeria.Maps.Pages
                                 newPg.Add(dmm.ID, new DefinedMap
                                 {
                                     ID = dmm.ID,
-                                    MapID = dmm.ID,
+                                    MapID = dmm.MapID,
                                     Name = dmm.Name,
                                     Markers = new Dictionary<string, Marker>(),
                                     Rivers = dmm.Rivers == null ? null : new Dictionary<string, RiverMarker>()

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using System;
+using System.Globalization;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
 
@@ -16,7 +17,8 @@ namespace Tormeria.Maps.Pages
     {
 
         /// <summary>
-        /// Multiplier on VS.Width and VS.Height. Each zoom button moves it by 0.3.
+        /// Multiplier on VS.Width and VS.Height. Each zoom button moves it by 0.3; zooming out stops
+        /// once it is 0.3 or less.
         /// </summary>
         public double ZoomLevel { get => VS.ZoomLevel; set => VS.ZoomLevel = value; }
         /// <summary>
@@ -174,6 +176,7 @@ namespace Tormeria.Maps.Pages
                         {
                             foreach (DefinedMap defMap in VS.DefinedMaps.Values)
                             {
+                                if (defMap.Rivers == null) continue;
                                 foreach (RiverMarker riverMarker in defMap.Rivers.Values)
                                 {
                                     __builder.AddMarkupContent(61, "\r\n                                    ");
@@ -349,8 +352,9 @@ namespace Tormeria.Maps.Pages
 
         /// <summary>
         /// Runs after every render. The map is fetched only while map is null, and StateHasChanged
-        /// is called only when something was loaded or created. The render this causes finds
-        /// nothing new, so the render and after-render cycle stops.
+        /// is called only when something was loaded or created, the size changed or the missing-map
+        /// error was first set. The render this causes finds nothing new, so the render and
+        /// after-render cycle stops.
         /// </summary>
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
@@ -364,7 +368,12 @@ namespace Tormeria.Maps.Pages
             {
 
                 // Without a map ID, stop with an error message. IsInit stays false.
-                if (string.IsNullOrEmpty(MapID)) { msg = "Error : Map not selected"; return; }
+                if (string.IsNullOrEmpty(MapID))
+                {
+                    // Rendered once more so the error replaces the spinner.
+                    if (msg != "Error : Map not selected") { msg = "Error : Map not selected"; StateHasChanged(); }
+                    return;
+                }
                 map = await kore.GetMap(kore.MStore.Maps[MapID]);
                 Changed = true;
                 UpdateZoom();
@@ -376,9 +385,10 @@ namespace Tormeria.Maps.Pages
             }
             if (VS.ShowFSP)
             {
-                // Register once while ShowFSP stays on. Clearing the flag when it is off makes a
-                // later switch back on register the newly rendered panel.
-                if (FSPReg == false)
+                // Register once while ShowFSP stays on, and only after a render that drew the panel
+                // (not in the pass that first loads the map). Clearing the flag when it is off makes
+                // a later switch back on register the newly rendered panel.
+                if (FSPReg == false && !Changed)
                 {
                     RegisterOnClickPos("FSPnl");
                     FSPReg = true;
@@ -388,8 +398,11 @@ namespace Tormeria.Maps.Pages
             {
                 FSPReg = false;
             }
-            // Runs on every pass so Width and Height follow VS.Width, VS.Height and ZoomLevel.
+            // Runs on every pass so Width and Height follow VS.Width, VS.Height and ZoomLevel; a new
+            // size is rendered again.
+            var size = (Width, Height);
             UpdateZoom();
+            if (size != (Width, Height)) { Changed = true; }
             this.IsInit = true;
             this.msg = "";
             if (Changed) { StateHasChanged(); }
@@ -423,8 +436,8 @@ namespace Tormeria.Maps.Pages
             if (string.IsNullOrEmpty(s) || s == "N") { return; }
             string[] p = s.Split(',');
             if (p.Length != 2) { return; }
-            if (!double.TryParse(p[0], out double x)) { return; }
-            if (!double.TryParse(p[1], out double y)) { return; }
+            if (!double.TryParse(p[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double x)) { return; }
+            if (!double.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double y)) { return; }
             // Scale by map size over displayed size, then truncate. With map.Width 1080 shown at
             // Width 540, x = 100.6 gives 201.
             int xp = (int)(x * map.Width / Width);
@@ -433,7 +446,7 @@ namespace Tormeria.Maps.Pages
         }
 
         public void ZoomIn() { ZoomLevel += 0.3; UpdateZoom(); }
-        public void ZoomOut() { ZoomLevel -= 0.3; UpdateZoom(); }
+        public void ZoomOut() { if (ZoomLevel > 0.3) ZoomLevel -= 0.3; UpdateZoom(); }
         /// <summary>
         /// The (int) cast truncates. From 1.0, one ZoomIn gives 1.3, so the 540 by 720 default
         /// becomes 702 by 936.

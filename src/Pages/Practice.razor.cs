@@ -316,6 +316,8 @@ namespace Tormeria.Maps.Pages
         /// </summary>
         public async Task ElementCLicked(string x, string y, ClickType type)
         {
+            // Taps during the two-second result (step 2) are ignored; the next question follows it.
+            if (step == 2) return;
             switch (type)
             {
                 case ClickType.None:
@@ -434,8 +436,9 @@ namespace Tormeria.Maps.Pages
                     }
                 }
                 // The selected river is not among the base map's default rivers, so there is
-                // nothing to highlight, and the quiz moves on.
-                if(VS.HintRiver == null)
+                // nothing to highlight, and the quiz moves on. During the step-2 result SelectNext
+                // moves on itself.
+                if(VS.HintRiver == null && step != 2)
                 {
                     await NextQuiz();
                     return;

@@ -339,6 +339,7 @@ namespace Tormeria.Maps.Pages
                 case ClickType.None:
                     msg = $"Back click {x} {y}";
                     rv = null;
+                    VS.ShowFSP = false;
                     break;
                 case ClickType.Free:
                     msg = $"Free click {x} {y}";
@@ -373,6 +374,7 @@ namespace Tormeria.Maps.Pages
                 case ClickType.Marker:
                     msg = $"Marker click {x} {y}";
                     rv = null;
+                    VS.ShowFSP = false;
                     break;
                 case ClickType.River:
                     msg = $"River click {x} {y}";

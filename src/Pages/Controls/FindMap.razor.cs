@@ -24,7 +24,7 @@ namespace Tormeria.Maps.Pages.Controls
             builder.AddAttribute(6, "placeholder", "Search Maps, Places...");
             builder.AddAttribute(7, "style", "margin-bottom:10px;border-color:#000;    background-color: rgba(255,255,255,0.24);");
             builder.AddAttribute(8, "value", BindConverter.FormatValue(txt));
-            builder.AddAttribute(9, "onchange", EventCallback.Factory.CreateBinder(this, (string v) => txt = v, txt));
+            builder.AddAttribute(9, "onchange", EventCallback.Factory.CreateBinder(this, async (string v) => { txt = v; await txtChanged.InvokeAsync(v); }, txt));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
             builder.OpenElement(11, "button");

@@ -55,6 +55,14 @@ namespace Tormeria.Maps.Pages.Controls
                 builder.OpenElement(9, "p");
                 builder.AddContent(10, descr);
                 builder.CloseElement();
+                if (ShowHomeButt)
+                {
+                    builder.OpenElement(21, "button");
+                    builder.AddAttribute(22, "class", "btn-box");
+                    builder.AddAttribute(23, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => navman.NavigateTo("/")));
+                    builder.AddContent(24, "Home");
+                    builder.CloseElement();
+                }
                 builder.CloseElement();
                 builder.CloseElement();
             }
@@ -132,8 +140,9 @@ namespace Tormeria.Maps.Pages.Controls
             }
             ShowHomeButt = false;
             ShowReloadButt = false;
-            // Home and Reload flags are reset here, and only the 0 and 409 branches turn Home back
-            // on.
+            step = 0;
+            // Home and Reload flags and the step are reset here, and only the 0 and 409 branches
+            // turn Home back on.
             switch (ierr)
             {
                 case 0:
