@@ -177,12 +177,12 @@ public class TestPagesTests : AppTest
     }
 
     [Fact]
-    public void MapViewer_shows_a_missing_map_keeps_a_size_and_reads_taps_in_any_culture()
+    public async Task MapViewer_shows_a_missing_map_keeps_a_size_and_reads_taps_in_any_culture()
     {
         var none = Render<MapViewer>(ps => ps.Add(p => p.VS, new ViewerSettings()));
         none.WaitForAssertion(() => Assert.Contains("Map not selected", none.Find(".alert-danger").TextContent));
 
-        kore.Init().Wait();
+        await kore.Init();
         JSInterop.Setup<string>("GetPosition").SetResult("100.5,50.5");
         (string x, string y) tapped = default;
         var cut = Render<MapViewer>(ps => ps.Add(p => p.VS, new ViewerSettings { MapID = "sl-rivers", Width = 600, Height = 800, ShowFSP = true })
