@@ -1,3 +1,4 @@
+using System.Globalization;
 using Bunit;
 using Tormeria.Maps.Pages;
 using Tormeria.Maps.Pages.Controls;
@@ -187,10 +188,10 @@ public class TestPagesTests : AppTest
         (string x, string y) tapped = default;
         var cut = Render<MapViewer>(ps => ps.Add(p => p.VS, new ViewerSettings { MapID = "sl-rivers", Width = 600, Height = 800, ShowFSP = true })
             .Add(p => p.Clicked, (x, y, type) => tapped = (x, y)));
-        var culture = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try { cut.Tap("#FSPnl"); }
-        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        finally { CultureInfo.CurrentCulture = culture; }
         Assert.Equal(("201", "101"), tapped);
 
         for (int i = 0; i < 4; i++) cut.Tap("#zoomOut");
