@@ -20,7 +20,7 @@ namespace Tormeria.Maps
         /// </summary>
         public string AddMarker(int x, int y, int r, string name)
         {
-            string id = Kore.HashSHA512(name + ID);
+            string id = Kore.HashSHA1(name + ID);
             if (Markers.TryGetValue(id, out var lastMarker))
             {
                 Markers.Remove(id);

@@ -426,7 +426,7 @@ namespace Tormeria.Maps
             }
             return sb.ToString();
         }
-        public static string HashSHA512(string text)
+        public static string HashSHA1(string text)
         {
             byte[] utf16 = UnicodeEncoding.Unicode.GetBytes(text);
             byte[] hash = (new SHA1Managed()).ComputeHash(utf16);

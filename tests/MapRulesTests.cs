@@ -6,7 +6,7 @@ public class MapRulesTests
     public void AddMarker_same_name_links_markers_to_a_parent()
     {
         var dm = new DefinedMap { ID = "d" };
-        var h = Kore.HashSHA512("Kandy" + "d");
+        var h = Kore.HashSHA1("Kandy" + "d");
         Assert.Equal(h, dm.AddMarker(1, 2, 50, "Kandy"));
         Assert.Equal("#" + h + "#0", dm.AddMarker(3, 4, 50, "Kandy"));
         Assert.Equal(new[] { h + "#", "#" + h + "#0" }, dm.Markers.Keys);
