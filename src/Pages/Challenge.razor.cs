@@ -188,8 +188,8 @@ namespace Tormeria.Maps.Pages
                     MarkerMachineResult res = MkrMachine.Next(MkrMachine.GetRandom());
                     if (res != null && res.Type != MarkerMachineResult.None)
                     {
-                        int x, y, ses, r;
-                        (x, y, ses, r) = (
+                        int x, y, labelWidth, r;
+                        (x, y, labelWidth, r) = (
                             int.Parse(res.Marker.X),
                             int.Parse(res.Marker.Y),
                             res.Marker.Name.Length * 20,
@@ -204,7 +204,7 @@ namespace Tormeria.Maps.Pages
                             // as 20 units per character, so "Kandy" counts as 100 wide.
                             if (Math.Abs(o.Item2 - y) < 50)
                             {
-                                if (Math.Abs(o.Item1 - x) < Math.Max(ses, o.Item3))
+                                if (Math.Abs(o.Item1 - x) < Math.Max(labelWidth, o.Item3))
                                 {
                                     IsCollided = true;
                                     break;
@@ -218,7 +218,7 @@ namespace Tormeria.Maps.Pages
                             Found = true;
                             // The tuple set stores position and width only to run the collision
                             // test for later picks. The marker itself is keyed by ID in CDM.
-                            AllMarkers.Add((x, y, ses, r));
+                            AllMarkers.Add((x, y, labelWidth, r));
 
                             CDM.Markers[res.Marker.ID] = res.Marker;
                             MkrCount++;

@@ -598,7 +598,7 @@ namespace Tormeria.Maps.Pages
         /// Callback from FindMap. It is passed as a plain Action rather than an EventCallback, so
         /// Blazor does not re-render on its own, which is why StateHasChanged is called at the end.
         /// </summary>
-        private async void onSearch(string s, List<string> v, Dictionary<string, List<string>> v1)
+        private async void onSearch(string s, List<string> mapIds, Dictionary<string, List<string>> placeMatches)
         {
             searchtxt = s;
             // A blank or whitespace query turns searching off and leaves SearchList as it was. The
@@ -607,16 +607,16 @@ namespace Tormeria.Maps.Pages
             Console.WriteLine("search");
             if (searching)
             {
-                // Builds the union of the IDs in v and the keys of v1, without duplicates and
-                // keeping first-seen order. For example, v = [a, b, a] and v1 keys {b, c} give [a,
-                // b, c].
+                // Builds the union of the IDs in mapIds and the keys of placeMatches, without
+                // duplicates and keeping first-seen order. For example, mapIds = [a, b, a] and
+                // placeMatches keys {b, c} give [a, b, c].
                 List<string> lst = new List<string>();
-                foreach (string item in v)
+                foreach (string item in mapIds)
                 {
                     if (!(lst.Contains(item)))
                         lst.Add(item);
                 }
-                foreach (KeyValuePair<string, List<string>> item in v1)
+                foreach (KeyValuePair<string, List<string>> item in placeMatches)
                 {
                     if (!(lst.Contains(item.Key)))
                         lst.Add(item.Key);

@@ -440,9 +440,9 @@ namespace Tormeria.Maps.Pages
             if (!double.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double y)) { return; }
             // Scale by map size over displayed size, then truncate. With map.Width 1080 shown at
             // Width 540, x = 100.6 gives 201.
-            int xp = (int)(x * map.Width / Width);
-            int xy = (int)(y * map.Height / Height);
-            Clicked?.Invoke(xp.ToString(), xy.ToString(), ClickType.Free);
+            int mapX = (int)(x * map.Width / Width);
+            int mapY = (int)(y * map.Height / Height);
+            Clicked?.Invoke(mapX.ToString(), mapY.ToString(), ClickType.Free);
         }
 
         public void ZoomIn() { ZoomLevel += 0.3; UpdateZoom(); }

@@ -48,12 +48,12 @@ namespace Tormeria.Maps.Pages.Controls
                 await Js.InvokeVoidAsync("animatethis", "#Advi",5000);
             }
         }
-        int v1 = 0, v2 = 0,v3=0;
+        int Taps1 = 0, Taps2 = 0,Taps3=0;
         private void Click1()
         {
             if (!Click) return;
-            v1++;
-            if (v1 < 20)
+            Taps1++;
+            if (Taps1 < 20)
                 return;
             kore.AdminEnabled=true;
             NavMan.NavigateTo("/Define",false);
@@ -61,8 +61,8 @@ namespace Tormeria.Maps.Pages.Controls
         private void Click2()
         {
             if (!Click) return;
-            v2++;
-            if (v2 < 20)
+            Taps2++;
+            if (Taps2 < 20)
                 return;
             kore.AdminPanel=true;
             NavMan.NavigateTo("/AdminPanel",false);
@@ -71,8 +71,8 @@ namespace Tormeria.Maps.Pages.Controls
         private async void Click3()
         {
             if (!Click) return;
-            v3++;
-            if (v3 < 20)
+            Taps3++;
+            if (Taps3 < 20)
                 return;
             await FileClient.WriteFile("Addis.json","true");
         }

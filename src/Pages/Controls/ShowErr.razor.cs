@@ -85,7 +85,7 @@ namespace Tormeria.Maps.Pages.Controls
                     builder.AddAttribute(18, "class", "btn-box");
                     // Reload calls Ref again, which re-runs kore.Init and picks the screen from
                     // the new result.
-                    builder.AddAttribute(19, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(il)));
+                    builder.AddAttribute(19, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(Reload)));
                     builder.AddContent(20, "Reload");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -203,7 +203,7 @@ namespace Tormeria.Maps.Pages.Controls
             StateHasChanged();
         }
 
-        private async Task il()
+        private async Task Reload()
         {
             await Ref();
         }
