@@ -17,6 +17,6 @@ namespace Tormeria.Maps
         public List<Marker> Markers;
         public Marker Marker;
         public RiverMarker River;
-        public byte Type = 0;
+        public byte Type = None;
     }
 }

@@ -254,10 +254,10 @@ namespace Tormeria.Maps.Pages
                 // every pass, so a pool smaller than the history cannot loop forever. The Count
                 // check keeps Dequeue from throwing on an empty queue.
                 if ((Recent.Count >= MaxRecent || h> 20) && Recent.Count > 0) Recent.Dequeue();
-                // Type 3 gives a river. Any other type gives a marker, and type 2 also carries
-                // extra markers in mm.Markers.
+                // SingleRiver gives a river. Any other type gives a marker, and MarkerList also
+                // carries extra markers in mm.Markers.
                 MarkerMachineResult mm = Machine.Next(Machine.GetRandom());
-                if (mm.Type==3)
+                if (mm.Type==MarkerMachineResult.SingleRiver)
                 {
                     SelectRiver = mm.River;
                     if (Recent.Contains(SelectRiver.ID))
@@ -287,7 +287,7 @@ namespace Tormeria.Maps.Pages
                     }
                     SelectMode = 1;
                     CDM.Markers[SelectMarker.ID] = SelectMarker;
-                    if (mm.Type == 2)
+                    if (mm.Type == MarkerMachineResult.MarkerList)
                     {
                         // Extra markers are added to CDM together with the target, so they are
                         // drawn and can be tapped as well.

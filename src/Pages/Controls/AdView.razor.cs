@@ -74,7 +74,7 @@ namespace Tormeria.Maps.Pages.Controls
             Taps3++;
             if (Taps3 < 20)
                 return;
-            await FileClient.WriteFile("Addis.json","true");
+            await FileClient.WriteFile(Kore.AdDisableFile,"true");
         }
         private void Click4()
         {

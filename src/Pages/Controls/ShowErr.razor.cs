@@ -135,7 +135,7 @@ namespace Tormeria.Maps.Pages.Controls
                     msg = "Sithiyam App has malfunctioned... and it's very bad. Try updating sithiyam app. \n \n "+
                         "Please send the following text to support@helpdesk.example It will be very helpful to fix this problem.";
                     descr = string.Format("Sithiyam Kore Initializing failed \n {0} : {1} \n Inner :  {2} {3} \n Trace : {4} \n Inner Trace : {5} \n Version :{6}", 
-                        ex, ex.Message, ex.InnerException,ex.InnerException?.Message, ex.StackTrace,ex.InnerException?.StackTrace,"001");
+                        ex, ex.Message, ex.InnerException,ex.InnerException?.Message, ex.StackTrace,ex.InnerException?.StackTrace,Kore.Version);
                 }
             }
             ShowHomeButt = false;
