@@ -307,7 +307,7 @@ namespace Tormeria.Maps.Pages
                 VS = new ViewerSettings
                 {
                     MapID = MapID,
-                    Height = (int)(480 * map.Height / map.Width),
+                    Height = 480 * map.Height / map.Width,
                     Width = 480,
                     DefinedMap = new DefinedMap()
                     {

@@ -47,7 +47,6 @@ namespace Tormeria.Maps.Pages
                 for (int Idx = 0; Idx < this.DataSource.Count(); Idx++)
                 {
                     string Opt = this.DataSource[Idx];
-                    int Indx = Idx;
                     // The two branches use different sequence numbers, so the diff treats a
                     // selected and an unselected option as different frames.
                     if (this.SelectedValue != Opt)
@@ -70,7 +69,7 @@ namespace Tormeria.Maps.Pages
                         __builder.AddMarkupContent(24, "\r\n");
                         // Set during rendering, so it reflects a match only after a render. With
                         // no matching option it keeps its earlier value.
-                        this.SelectedIndex = Indx;
+                        this.SelectedIndex = Idx;
                     }
                 }
             }

@@ -428,7 +428,6 @@ namespace Tormeria.Maps.Pages
                         __builder.CloseElement();
                         __builder.AddMarkupContent(241, "\n");
                     }
-                    int df = 0;
                     // While searching, a map must pass the exam level filter and also have its ID
                     // in SearchList. EduLevel 0 skips the tag test. The map-type filter is applied
                     // later, inside the loop.
@@ -452,8 +451,6 @@ namespace Tormeria.Maps.Pages
                             // MapID must equal the selected entry exactly.
                             if (AllMapTypes[Selmapt] == "all" || k.MapID == AllMapTypes[Selmapt])
                             {
-                                string ID = k.ID;
-                                int i = df;
                                 __builder.AddContent(244, "                                        ");
                                 __builder.OpenElement(245, "div");
                                 __builder.AddAttribute(246, "class", "Bordered-Box-no-padding");
@@ -462,7 +459,7 @@ namespace Tormeria.Maps.Pages
                                 __builder.OpenElement(249, "a");
                                 __builder.AddAttribute(250, "class", "mapItem");
                                 // The map ID is appended as-is to the route /TakeATest/map/{ID}.
-                                __builder.AddAttribute(251, "href", "/TakeATest/map/" + ID);
+                                __builder.AddAttribute(251, "href", "/TakeATest/map/" + k.ID);
                                 __builder.AddMarkupContent(252, "\n                                                ");
                                 __builder.OpenElement(253, "div");
                                 __builder.AddAttribute(254, "class", "mapItem-img");
@@ -510,7 +507,6 @@ namespace Tormeria.Maps.Pages
                                 __builder.CloseElement();
                                 __builder.AddMarkupContent(282, "\n                                        ");
                                 __builder.CloseElement();
-                                df++;
                             }
                         }
                     }

@@ -66,8 +66,8 @@ namespace Tormeria.Maps.Pages
                 __builder.OpenElement(5, "svg");
                 __builder.AddAttribute(6, "id", "mapSvg");
                 __builder.AddAttribute(7, "class", "center-block");
-                __builder.AddAttribute(8, "width", (object)this.Width);
-                __builder.AddAttribute(9, "height", (object)this.Height);
+                __builder.AddAttribute(8, "width", this.Width);
+                __builder.AddAttribute(9, "height", this.Height);
                 // viewBox stays in map units while width and height follow the zoom. Zooming
                 // therefore scales the drawing without changing any coordinates.
                 __builder.AddAttribute(10, "viewBox", map.ViewBox());
@@ -78,8 +78,8 @@ namespace Tormeria.Maps.Pages
                 __builder.AddAttribute(13, "id", "BackPnl");
                 __builder.AddAttribute(14, "x", "0");
                 __builder.AddAttribute(15, "y", "0");
-                __builder.AddAttribute(16, "width", (object)map.Width);
-                __builder.AddAttribute(17, "height", (object)map.Height);
+                __builder.AddAttribute(16, "width", map.Width);
+                __builder.AddAttribute(17, "height", map.Height);
                 __builder.AddAttribute(18, "style", "fill:white");
                 __builder.AddAttribute<MouseEventArgs>(19, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
                 {
@@ -243,8 +243,8 @@ namespace Tormeria.Maps.Pages
                     __builder.AddAttribute(95, "id", "FSPnl");
                     __builder.AddAttribute(96, "x", "0");
                     __builder.AddAttribute(97, "y", "0");
-                    __builder.AddAttribute(98, "width", (object)map.Width);
-                    __builder.AddAttribute(99, "height", (object)map.Height);
+                    __builder.AddAttribute(98, "width", map.Width);
+                    __builder.AddAttribute(99, "height", map.Height);
                     __builder.AddAttribute(100, "style", "fill:grey;fill-opacity:0.3");
                     __builder.AddAttribute<MouseEventArgs>(101, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async () =>
                     {
@@ -429,8 +429,7 @@ namespace Tormeria.Maps.Pages
             while (s == "N" && tries < 10)
             {
                 tries++;
-                string ns = await JsRuntime.InvokeAsync<string>("GetPosition");
-                s = ns;
+                s = await JsRuntime.InvokeAsync<string>("GetPosition");
             }
             // With no position, or not exactly two parseable numbers, nothing is reported.
             if (string.IsNullOrEmpty(s) || s == "N") { return; }

@@ -618,7 +618,7 @@ namespace Tormeria.Maps.Pages
                 builder.AddAttribute(112, "PlayAudio", !Mute);
                 builder.AddAttribute(113, "ShowPic", ShowAnimation);
                 builder.AddAttribute(114, "ShowShare", false);
-                builder.AddAttribute(115, "StarValue", (object)ResultScore);
+                builder.AddAttribute(115, "StarValue", ResultScore);
                 builder.AddAttribute(116, "AudioSrc", bad ? "audio/wrong1.mp3" : "audio/correct.mp3");
                 builder.AddAttribute(117, "Bad", bad);
                 builder.AddAttribute(118, "Text", ResultMsg);
@@ -845,7 +845,7 @@ namespace Tormeria.Maps.Pages
             builder.AddContent(174, "        ");
             builder.OpenComponent<TestEnd>(175);
             builder.AddAttribute(176, "Bad", average <= 5);
-            builder.AddAttribute(177, "StarValue", (object)(average + 1));
+            builder.AddAttribute(177, "StarValue", average + 1);
             builder.AddAttribute(178, "PlayAudio", true);
             builder.AddAttribute(179, "ShowBackgroundImage", true);
             builder.AddAttribute(180, "ShareQRLink", shareLink);
